@@ -13,7 +13,7 @@ namespace wx聊天机器人
 {
 
 
-    class HttpWeb
+    static class HttpWeb
     {
         /// <summary>
         /// 代理服务器对象
@@ -319,7 +319,7 @@ namespace wx聊天机器人
         /// </summary>
         /// <param name="response"></param>
         /// <returns></returns>
-        public static Dictionary<string, object> deserilizeJson(HttpWebResponse response)
+        public static Dictionary<string, object> deserilizeJson(this HttpWebResponse response)
         {
             ////获取内容
             string str = "";
@@ -362,7 +362,7 @@ namespace wx聊天机器人
         /// </summary>
         /// <param name="text"></param>
         /// <returns></returns>
-        public static Dictionary<string, object> deserilizeJson(string text)
+        public static dynamic deserilizeJson(this string text)
         {
             //json解析
             JavaScriptSerializer serializer = new JavaScriptSerializer();
