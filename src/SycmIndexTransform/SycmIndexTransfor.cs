@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO;
@@ -129,7 +130,7 @@ namespace SycmIndexTransform
                 {
                     sqlStr = " SELECT a.[col],b.[value] FROM f_SplitToNvarchar(@cols,',')  a left join [EB].[dbo].[sycm_Dictionary]  b WITH(NOLOCK)   on a.col = b.[key] order by a.id";
                 }
-                string connStr = "data source =192.168.1.202;uid =sa2;pwd=<password>;database=BrivirenOnline;Pooling=true;Max Pool Size=1024;Min Pool Size=50;Connection Lifetime=3000";
+                string connStr = ConfigurationManager.ConnectionStrings["BrivirenOnline"]?.ConnectionString ?? "data source =192.168.1.202;uid =sa2;pwd=<password>;database=BrivirenOnline;Pooling=true;Max Pool Size=1024;Min Pool Size=50;Connection Lifetime=3000";
 
                 // Each entry builds a new SqlParameter, because DataAdapter attaches the given
                 // parameters to its own command.
