@@ -37,7 +37,7 @@ namespace SycmIndexTransform
             try
             {
                 byte[] bytes = Encoding.UTF8.GetBytes(body);
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(string.Format("http://index-service.example:8181/ajaxApi.ashx/@/dontlogin/sycm/index2value"));
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(string.Format(ServiceUrl("index2valueUrl", "http://index-service.example:8181/ajaxApi.ashx/@/dontlogin/sycm/index2value")));
                 request.Method = "post";
                 request.ContentLength = bytes.Length;
                 request.Proxy = null;
@@ -207,7 +207,7 @@ namespace SycmIndexTransform
                     string innerQuery = string.Format(querystr);
                     ScanWeb.HttpRequestClient instance = new ScanWeb.HttpRequestClient(true);
                     string _header = amingtoolHeaders2020();
-                    string results3 = instance.httpPost(string.Format("http://amingtool.com/getdata.php"), _header, innerQuery, Encoding.UTF8, null);
+                    string results3 = instance.httpPost(string.Format(ServiceUrl("amingtoolUrl", "http://amingtool.com/getdata.php")), _header, innerQuery, Encoding.UTF8, null);
                     var dic1333 = results3.deserilizeJson();
                     JavaScriptSerializer jsonSerializer444 = new JavaScriptSerializer();
                     string compareStr = jsonSerializer444.Serialize(dic1333["data"]);
@@ -241,7 +241,7 @@ namespace SycmIndexTransform
                     string innerQuery = string.Format(queryStr1);
                     ScanWeb.HttpRequestClient instance = new ScanWeb.HttpRequestClient(true);
                     string _header = amingtoolHeaders2020();
-                    string results3 = instance.httpPost(string.Format("http://amingtool.com/getdata.php"), _header, innerQuery, Encoding.UTF8, null);
+                    string results3 = instance.httpPost(string.Format(ServiceUrl("amingtoolUrl", "http://amingtool.com/getdata.php")), _header, innerQuery, Encoding.UTF8, null);
                     var dic1333 = results3.deserilizeJson();
                     // Chunk values are added to valData as decimal in request order, so the joined
                     // list lines up with the input pairs.
@@ -262,6 +262,15 @@ namespace SycmIndexTransform
             
         }
 
+
+        /// <summary>
+        /// The service address under key in the calling program's appSettings, or fallback when
+        /// the setting is absent.
+        /// </summary>
+        private static string ServiceUrl(string key, string fallback)
+        {
+            return ConfigurationManager.AppSettings[key] ?? fallback;
+        }
 
         /// <summary>
         /// Returns a fixed header block that httpPost sends with the request.
@@ -300,7 +309,7 @@ Cookie: __root_domain_v=.amingtool.com; _qddaz=QD.9020j0.ycv1cl.jy9wr0zm; uid=<u
             string querystr = string.Format(querys);
             ScanWeb.HttpRequestClient instance = new ScanWeb.HttpRequestClient(true);
             string _header = amingtoolHeaders();
-            string results3 = instance.httpPost(string.Format("https://amingtool.zhishuchacha.com/index/Transform/index"), _header, querystr, Encoding.UTF8, null);
+            string results3 = instance.httpPost(string.Format(ServiceUrl("amingtoolTransformUrl", "https://amingtool.zhishuchacha.com/index/Transform/index")), _header, querystr, Encoding.UTF8, null);
             var dic1333 = results3.deserilizeJson();
 
             return dic1333;
@@ -330,7 +339,7 @@ Accept-Language: zh-CN,zh;q=0.9
         public static Dictionary<string, object> zhishuchachaGetdataOld(string querys)
         {
             CookieContainer m_Cookie = new CookieContainer();
-            HttpWebRequest request = ((HttpWebRequest)HttpWebRequest.Create(string.Format("https://plugin.zhishuchacha.com/getdata.php?info=<info-token>")));
+            HttpWebRequest request = ((HttpWebRequest)HttpWebRequest.Create(string.Format(ServiceUrl("zhishuchachaUrl", "https://plugin.zhishuchacha.com/getdata.php?info=<info-token>"))));
             string querystr = string.Format(querys);
             HttpWebResponse response = wx聊天机器人.HttpWeb.UseCookieResponse(request, m_Cookie, zhishuchachaHeaders(), querystr);
             Dictionary<string, object> resultOut = response.deserilizeJson();

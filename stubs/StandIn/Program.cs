@@ -1,5 +1,6 @@
 // Stand-in for the servers SycmIndexTransfor talks to, which can't be had here: SQL Server on
-// 127.0.0.1:1433 (TdsServer.cs). It answers from small data files of made-up values in data/.
+// 127.0.0.1:1433 (TdsServer.cs) and the outside conversion services on http://127.0.0.1:80/
+// (WebServer.cs). Both answer from small data files of made-up values in data/.
 // Run it with `mono StandIn.exe`, or start it in-process with StandInServer.Start().
 using System;
 using System.IO;
@@ -19,6 +20,7 @@ namespace StandIn
                 if (started) return;
                 Tables.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"));
                 TdsServer.Start(1433);
+                WebServer.Start("http://127.0.0.1:80/");
                 started = true;
             }
         }
@@ -29,7 +31,7 @@ namespace StandIn
         private static void Main()
         {
             StandInServer.Start();
-            Console.WriteLine("Stand-in listening: SQL Server on 127.0.0.1:1433");
+            Console.WriteLine("Stand-in listening: SQL Server on 127.0.0.1:1433, web services on http://127.0.0.1:80/");
             Thread.Sleep(Timeout.Infinite);
         }
     }
