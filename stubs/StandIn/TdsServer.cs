@@ -16,6 +16,9 @@ namespace StandIn
     {
         private const int PacketSize = 4096;
 
+        // Latin1_General_CI_AS
+        private static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
+
         // SELECT a.[col],b.[value] FROM f_SplitToNvarchar(@cols,',') a left join [db].[dbo].[table] b
         // WITH(NOLOCK) on a.col = b.[key] order by a.id
         private static readonly Regex LookupQuery = new Regex(
@@ -142,13 +145,14 @@ namespace StandIn
             reply.WriteByte(0xAD);
             WriteUInt16(reply, (int)ack.Length);
             ack.WriteTo(reply);
-            // ENVCHANGE: the default collation (Latin1_General_CI_AS) and the packet size.
-            reply.Write(new byte[] { 0xE3, 8, 0, 7, 5, 0x09, 0x04, 0xD0, 0x00, 0x34, 0 }, 0, 11);
-            var size = Encoding.Unicode.GetBytes(PacketSize.ToString());
-            reply.Write(new byte[] { 0xE3, (byte)(size.Length + 3), 0, 4, (byte)(size.Length / 2) }, 0, 5);
-            reply.Write(size, 0, size.Length);
-            reply.Write(new byte[] { (byte)(size.Length / 2) }, 0, 1);
-            reply.Write(size, 0, size.Length);
+            // ENVCHANGE: the default collation and the packet size.
+            reply.Write(new byte[] { 0xE3, 8, 0, 7, 5 }, 0, 5);
+            reply.Write(Collation, 0, 5);
+            reply.WriteByte(0);
+            string size = PacketSize.ToString();
+            reply.Write(new byte[] { 0xE3, (byte)(size.Length * 4 + 3), 0, 4 }, 0, 4);
+            WriteBVarChar(reply, size);
+            WriteBVarChar(reply, size);
             reply.Write(Done(0, 0, 0), 0, 13);
             return reply.ToArray();
         }
@@ -191,7 +195,8 @@ namespace StandIn
             WriteUInt16(reply, 2);
             foreach (var column in new[] { "col", "value" })
             {
-                reply.Write(new byte[] { 0, 0, 0, 0, 0x01, 0x00, 0xE7, 0x40, 0x1F, 0x09, 0x04, 0xD0, 0x00, 0x34 }, 0, 14);
+                reply.Write(new byte[] { 0, 0, 0, 0, 0x01, 0x00, 0xE7, 0x40, 0x1F }, 0, 9);
+                reply.Write(Collation, 0, 5);
                 WriteBVarChar(reply, column);
             }
             var pieces = list == null ? new string[0] : list.Split(match.Groups[2].Value[0]);
