@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using SycmIndexTransform;
 using Xunit;
 
@@ -31,6 +32,11 @@ namespace SycmTests
             Assert.Equal(new List<string> { "1258.36", "1420.07" }, data[0]["val"]);
             Assert.Equal("jyzs", data[1]["type"]);
             Assert.Equal(new List<string> { "1595.33", "", "2871.90" }, data[1]["val"]);
+
+            string eleven = string.Join("&", Enumerable.Range(0, 11).Select(i => $"arr[{i}][type]=uv&arr[{i}][val][]={(i == 10 ? 20 : 5)}"));
+            var elevenData = Data(SycmIndexTransfor.zhishuchachaGetdata(eleven));
+            Assert.Equal(11, elevenData.Count);
+            Assert.Equal(new List<string> { "5123.45" }, elevenData[10]["val"]);
         }
 
         [Fact]

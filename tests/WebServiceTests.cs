@@ -1,6 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Text;
 using SycmIndexTransform;
 using Xunit;
 
@@ -29,7 +31,9 @@ namespace SycmTests
         [Fact]
         public void Index2Value_ParsesTheReply_NullWhenRejected()
         {
-            AssertEntries(SycmIndexTransfor.Index2Value(Query));
+            // More calls than the default two connections per host: each must release its own.
+            for (int i = 0; i < 3; i++)
+                AssertEntries(SycmIndexTransfor.Index2Value(Query));
             Assert.Null(SycmIndexTransfor.Index2Value("not a query"));
         }
 
@@ -47,6 +51,11 @@ namespace SycmTests
             Assert.Equal(new object[] { 1258.36m, 1420.07m }, ((IEnumerable)data[0]["val"]).Cast<object>());
             Assert.Equal("jyzs", data[1]["type"]);
             Assert.Equal(Enumerable.Range(0, 150).Select(i => values[i % 6]), (List<decimal>)data[1]["val"]);
+
+            string eleven = string.Join("&", Enumerable.Range(0, 11).Select(i => $"arr[{i}][type]=uv&arr[{i}][val][]=6"));
+            var elevenData = (List<Dictionary<string, object>>)SycmIndexTransfor.zhishuchachaGetdata2020Old(eleven)["data"];
+            Assert.Equal(11, elevenData.Count);
+            Assert.Equal(new object[] { 1420.07m }, ((IEnumerable)elevenData[10]["val"]).Cast<object>());
         }
 
         [Fact]
@@ -59,6 +68,17 @@ namespace SycmTests
         public void GetdataOld_PostsWithCookiesAndReturnsTheReply()
         {
             AssertEntries(SycmIndexTransfor.zhishuchachaGetdataOld(Query));
+        }
+
+        [Fact]
+        public void UseCookieRequest_HeadersWithoutCookieLineOrWithPseudoHeaders()
+        {
+            var http = (HttpWebRequest)WebRequest.Create("http://127.0.0.1/getdata.php");
+
+            wx聊天机器人.HttpWeb.UseCookieRequest(http, null, ":authority: 127.0.0.1\nAccept: */*\nX--Trace: 1\n");
+
+            Assert.Equal("1", http.Headers["X--Trace"]);
+            Assert.Equal("{code:\"Error\"}", wx聊天机器人.HttpWeb.getResponseText(http, Encoding.UTF8).Item1);
         }
     }
 }

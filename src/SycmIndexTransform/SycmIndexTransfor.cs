@@ -5,7 +5,9 @@ using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using System.Net;
+using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Script.Serialization;
 using wx聊天机器人;
@@ -41,25 +43,30 @@ namespace SycmIndexTransform
                 request.Method = "post";
                 request.ContentLength = bytes.Length;
                 request.Proxy = null;
-                Stream reqStream = request.GetRequestStream();
-                reqStream.Write(bytes, 0, bytes.Length);
-                
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                Stream stream = response.GetResponseStream();
-                // The buffer is sized from the Content-Length header, and the loop keeps reading
-                // because Read may return fewer bytes than asked; it stops once the count is
-                // filled or the stream ends.
-                int count = (int)response.ContentLength;
-                int offset = 0;
-                byte[] buf = new byte[count];
-                while (count > 0) //Read要读内容的大小
+                using (Stream reqStream = request.GetRequestStream())
                 {
-                    int n = stream.Read(buf, offset, count);
-                    if (n == 0) break;
-                    count -= n;
-                    offset += n;
+                    reqStream.Write(bytes, 0, bytes.Length);
                 }
-                dataval = Encoding.UTF8.GetString(buf);
+
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                {
+                    Stream stream = response.GetResponseStream();
+                    // The buffer is sized from the Content-Length header, and the loop keeps reading
+                    // because Read may return fewer bytes than asked; it stops once the count is
+                    // filled or the stream ends. A reply without Content-Length is read to its end.
+                    int count = (int)response.ContentLength;
+                    int offset = 0;
+                    byte[] buf = new byte[Math.Max(count, 0)];
+                    if (count < 0) { var all = new MemoryStream(); stream.CopyTo(all); buf = all.ToArray(); }
+                    while (count > 0) //Read要读内容的大小
+                    {
+                        int n = stream.Read(buf, offset, count);
+                        if (n == 0) break;
+                        count -= n;
+                        offset += n;
+                    }
+                    dataval = Encoding.UTF8.GetString(buf);
+                }
                 return new JavaScriptSerializer().DeserializeObject(dataval); ;
             }
             catch
@@ -79,13 +86,10 @@ namespace SycmIndexTransform
             //解码
             querys = HttpUtility.UrlDecode(querys);
 
-            // Splitting on the markers removes them, and RemoveEmptyEntries drops the empty text
+            // Splitting on the markers removes them, and the Where drops the empty text
             // before "arr[0]". Each piece then starts with its type, e.g.
-            // "real_zfzhlzs&arr[0][val][]=5&arr[0][val][]=6". Only markers up to arr[9] are split
-            // on.
-            var arrData = querys.Split(new string[] { "arr[0][type]=", "arr[1][type]=", "arr[2][type]=", "arr[3][type]=",
-                "arr[4][type]=", "arr[5][type]=", "arr[6][type]=", "arr[7][type]=", "arr[8][type]=", "arr[9][type]=" },
-    StringSplitOptions.RemoveEmptyEntries);
+            // "real_zfzhlzs&arr[0][val][]=5&arr[0][val][]=6". Markers of any index are split on.
+            var arrData = Regex.Split(querys, @"arr\[\d+\]\[type\]=").Where(piece => piece != "").ToArray();
 
             for (int i = 0; i < arrData.Length; i++)
             {
@@ -183,9 +187,7 @@ namespace SycmIndexTransform
             //解码
             querys = HttpUtility.UrlDecode(querys);
 
-            var arrData = querys.Split(new string[] { "arr[0][type]=", "arr[1][type]=", "arr[2][type]=", "arr[3][type]=", 
-                "arr[4][type]=", "arr[5][type]=", "arr[6][type]=", "arr[7][type]=", "arr[8][type]=", "arr[9][type]=" }, 
-    StringSplitOptions.RemoveEmptyEntries);
+            var arrData = Regex.Split(querys, @"arr\[\d+\]\[type\]=").Where(piece => piece != "").ToArray();
 
             for (int i = 0; i < arrData.Length; i++)
             {
@@ -204,7 +206,7 @@ namespace SycmIndexTransform
                 // used as it stands.
                 if (tempInfo.Split('&').Length <= 100)
                 {
-                    string innerQuery = string.Format(querystr);
+                    string innerQuery = string.Format("{0}", querystr);
                     ScanWeb.HttpRequestClient instance = new ScanWeb.HttpRequestClient(true);
                     string _header = amingtoolHeaders2020();
                     string results3 = instance.httpPost(string.Format(ServiceUrl("amingtoolUrl", "http://amingtool.com/getdata.php")), _header, innerQuery, Encoding.UTF8, null);
@@ -238,7 +240,7 @@ namespace SycmIndexTransform
 
                     queryStr1 = $"{type}&" + string.Join("&", tempVal);
 
-                    string innerQuery = string.Format(queryStr1);
+                    string innerQuery = string.Format("{0}", queryStr1);
                     ScanWeb.HttpRequestClient instance = new ScanWeb.HttpRequestClient(true);
                     string _header = amingtoolHeaders2020();
                     string results3 = instance.httpPost(string.Format(ServiceUrl("amingtoolUrl", "http://amingtool.com/getdata.php")), _header, innerQuery, Encoding.UTF8, null);
@@ -273,7 +275,8 @@ namespace SycmIndexTransform
         }
 
         /// <summary>
-        /// Returns a fixed header block that httpPost sends with the request.
+        /// Returns the header block that httpPost sends with the request. The Cookie line carries
+        /// the appSettings entry amingtoolCookie, and is empty without it.
         /// </summary>
         private static  string amingtoolHeaders2020()
         {
@@ -291,7 +294,7 @@ Content-Type: application/x-www-form-urlencoded; charset=UTF-8
 Referer: http://amingtool.com/trans
 Accept-Encoding: gzip, deflate
 Accept-Language: zh-CN,zh;q=0.9
-Cookie: __root_domain_v=.amingtool.com; _qddaz=QD.9020j0.ycv1cl.jy9wr0zm; uid=<uid>; Hm_lvt_9e811481d4b93d78ef0e62012807f1f7=1589448098; tzy_session=<session-token>; Hm_lvt_459734649f53a7fd3b34ae4709c35060=1589448098,1589512736; Hm_lpvt_9e811481d4b93d78ef0e62012807f1f7=1589519248; Hm_lpvt_459734649f53a7fd3b34ae4709c35060=1589519248
+Cookie: " + ConfigurationManager.AppSettings["amingtoolCookie"] + @"
 
 ";
         }
@@ -306,7 +309,7 @@ Cookie: __root_domain_v=.amingtool.com; _qddaz=QD.9020j0.ycv1cl.jy9wr0zm; uid=<u
 
             CookieContainer m_Cookie = new CookieContainer();
             HttpWebRequest request = ((HttpWebRequest)HttpWebRequest.Create(string.Format("https://amingtool.zhishuchacha.com/index/Transform/index")));
-            string querystr = string.Format(querys);
+            string querystr = string.Format("{0}", querys);
             ScanWeb.HttpRequestClient instance = new ScanWeb.HttpRequestClient(true);
             string _header = amingtoolHeaders();
             string results3 = instance.httpPost(string.Format(ServiceUrl("amingtoolTransformUrl", "https://amingtool.zhishuchacha.com/index/Transform/index")), _header, querystr, Encoding.UTF8, null);
@@ -340,7 +343,7 @@ Accept-Language: zh-CN,zh;q=0.9
         {
             CookieContainer m_Cookie = new CookieContainer();
             HttpWebRequest request = ((HttpWebRequest)HttpWebRequest.Create(string.Format(ServiceUrl("zhishuchachaUrl", "https://plugin.zhishuchacha.com/getdata.php?info=<info-token>"))));
-            string querystr = string.Format(querys);
+            string querystr = string.Format("{0}", querys);
             HttpWebResponse response = wx聊天机器人.HttpWeb.UseCookieResponse(request, m_Cookie, zhishuchachaHeaders(), querystr);
             Dictionary<string, object> resultOut = response.deserilizeJson();
             

@@ -40,6 +40,7 @@ namespace wx聊天机器人
                     switch (ikey)
                     {
                         case "Host":
+                        case "":
                             break;
                         case "Connection":
                             break;
@@ -139,6 +140,7 @@ namespace wx聊天机器人
             var cookieItems = cookie.Split(';');
             foreach (var item in cookieItems)
             {
+                if (string.IsNullOrEmpty(item)) continue;
                 string ikey = item.Split(new[] { '=' }, 2)[0].Trim();
                 string ivalue = item.Substring(item.IndexOf('=') + 1).Trim().Replace(",", "%2C");
                 cookieContainer.Add(new System.Net.Cookie() { Name = ikey, Value = ivalue, Domain = http.Host });
@@ -162,6 +164,7 @@ namespace wx聊天机器人
             var str = new StringBuilder(s.Split(c).Count());
             foreach (var x in s.Split(c))
             {
+                if (x == "") { list_s.Add(x); continue; }
                 str.Append(x[0].ToString().ToUpper() + x.Substring(1));
                 list_s.Add(x[0].ToString().ToUpper() + x.Substring(1));
             }
@@ -310,6 +313,7 @@ namespace wx聊天机器人
             }
             catch (WebException ex)
             {
+                if (ex.Response == null) throw;
                 response = (HttpWebResponse)ex.Response;
             }
             return response;
@@ -408,7 +412,7 @@ namespace wx聊天机器人
         {
             DateTime dtNow = DateTime.Now;
             dtNow = dtNow.ToUniversalTime();//UTC时间
-            return Convert.ToString((dtNow.Ticks - new DateTime(1970, 1, 1).Ticks) / Convert.ToInt32(Math.Pow(10, 18 - len - 1)));
+            return Convert.ToString((dtNow.Ticks - new DateTime(1970, 1, 1).Ticks) / Convert.ToInt64(Math.Pow(10, 18 - len - 1)));
         }
         public static string get_timestamp3()
         {
