@@ -56,8 +56,9 @@ namespace SycmIndexTransform
                     // filled or the stream ends. A reply without Content-Length is read to its end.
                     int count = (int)response.ContentLength;
                     int offset = 0;
-                    byte[] buf = new byte[Math.Max(count, 0)];
+                    byte[] buf;
                     if (count < 0) { var all = new MemoryStream(); stream.CopyTo(all); buf = all.ToArray(); }
+                    else buf = new byte[count];
                     while (count > 0) //Read要读内容的大小
                     {
                         int n = stream.Read(buf, offset, count);
