@@ -39,7 +39,7 @@ namespace SycmIndexTransform
             try
             {
                 byte[] bytes = Encoding.UTF8.GetBytes(body);
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(string.Format(ServiceUrl("index2valueUrl", "http://index-service.example:8181/ajaxApi.ashx/@/dontlogin/sycm/index2value")));
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(ServiceUrl("index2valueUrl", "http://index-service.example:8181/ajaxApi.ashx/@/dontlogin/sycm/index2value"));
                 request.Method = "post";
                 request.ContentLength = bytes.Length;
                 request.Proxy = null;
@@ -68,7 +68,7 @@ namespace SycmIndexTransform
                     }
                     dataval = Encoding.UTF8.GetString(buf);
                 }
-                return new JavaScriptSerializer().DeserializeObject(dataval); ;
+                return new JavaScriptSerializer().DeserializeObject(dataval);
             }
             catch
             {
@@ -110,17 +110,17 @@ namespace SycmIndexTransform
 
                 // Piece 0 is the "type=..." prefix, so the loop starts at 1:
                 // "type=zfzhlzs&val[]=5&val[]=6" gives ["type=zfzhlzs","5","6"].
-                string[] querys2 = querystr.Split(new string[] { "&val[]=" }, StringSplitOptions.None);
+                string[] queryParts = querystr.Split(new string[] { "&val[]=" }, StringSplitOptions.None);
                 var valArr = new List<object>();
-                for (int ii = 1; ii < querys2.Length; ii++)
+                for (int ii = 1; ii < queryParts.Length; ii++)
                 {
                     // "field" values stay text keys. Other values go through double and then
                     // Convert.ToInt32, which rounds, so "12.6" becomes 13. Text that is not a
                     // number throws FormatException, and this method does not catch it.
                     if(indexCode=="field")
-                        valArr.Add(querys2[ii]);
+                        valArr.Add(queryParts[ii]);
                     else
-                        valArr.Add(Convert.ToInt32(Convert.ToDouble(querys2[ii])));
+                        valArr.Add(Convert.ToInt32(Convert.ToDouble(queryParts[ii])));
                 }
 
                 // All values of the entry travel as one comma-joined parameter, so each entry
@@ -139,8 +139,8 @@ namespace SycmIndexTransform
 
                 // Each entry builds a new SqlParameter, because DataAdapter attaches the given
                 // parameters to its own command.
-                DataSet ds2 = DataAdapter(connStr, sqlStr, null, new SqlParameter("@cols", colStr));
-                var dataTable = ds2.Tables[0];
+                DataSet ds = DataAdapter(connStr, sqlStr, null, new SqlParameter("@cols", colStr));
+                var dataTable = ds.Tables[0];
                 var value = new List<string>();
 
                 foreach (DataRow row in dataTable.Rows)
@@ -207,18 +207,15 @@ namespace SycmIndexTransform
                 // used as it stands.
                 if (tempInfo.Split('&').Length <= 100)
                 {
-                    string innerQuery = string.Format("{0}", querystr);
                     ScanWeb.HttpRequestClient instance = new ScanWeb.HttpRequestClient(true);
                     string _header = amingtoolHeaders2020();
-                    string results3 = instance.httpPost(string.Format(ServiceUrl("amingtoolUrl", "http://amingtool.com/getdata.php")), _header, innerQuery, Encoding.UTF8, null);
-                    var dic1333 = results3.deserilizeJson();
-                    JavaScriptSerializer jsonSerializer444 = new JavaScriptSerializer();
-                    string compareStr = jsonSerializer444.Serialize(dic1333["data"]);
+                    string replyText = instance.httpPost(ServiceUrl("amingtoolUrl", "http://amingtool.com/getdata.php"), _header, querystr, Encoding.UTF8, null);
+                    var reply = replyText.deserilizeJson();
 
                     var dicTemp = new Dictionary<string, object>();
 
-                    dicTemp["val"] = dic1333["data"];
-                    dicTemp["type"] = dic1333["type"];
+                    dicTemp["val"] = reply["data"];
+                    dicTemp["type"] = reply["type"];
                     lstData.Add(dicTemp);
 
                     continue;
@@ -231,29 +228,27 @@ namespace SycmIndexTransform
                 // again. For example, 250 pairs give Ceiling(2.5) = 3 requests of 100, 100 and 50.
                 for (int ii = 0; ii < Math.Ceiling(tempInfo.Split('&').Length / (double)100); ii++)
                 {
-                    string queryStr1 = "";
                     var tempVal = new List<string>();
 
-                    for (int jjj = ii * 100; jjj < ii*100+100 && jjj < tempInfo.Split('&').Length; jjj++)
+                    for (int j = ii * 100; j < ii*100+100 && j < tempInfo.Split('&').Length; j++)
                     {
-                        tempVal.Add(tempInfo.Split('&')[jjj]);
+                        tempVal.Add(tempInfo.Split('&')[j]);
                     }
 
-                    queryStr1 = $"{type}&" + string.Join("&", tempVal);
+                    string chunkQuery = $"{type}&" + string.Join("&", tempVal);
 
-                    string innerQuery = string.Format("{0}", queryStr1);
                     ScanWeb.HttpRequestClient instance = new ScanWeb.HttpRequestClient(true);
                     string _header = amingtoolHeaders2020();
-                    string results3 = instance.httpPost(string.Format(ServiceUrl("amingtoolUrl", "http://amingtool.com/getdata.php")), _header, innerQuery, Encoding.UTF8, null);
-                    var dic1333 = results3.deserilizeJson();
+                    string replyText = instance.httpPost(ServiceUrl("amingtoolUrl", "http://amingtool.com/getdata.php"), _header, chunkQuery, Encoding.UTF8, null);
+                    var reply = replyText.deserilizeJson();
                     // Chunk values are added to valData as decimal in request order, so the joined
                     // list lines up with the input pairs.
-                    foreach (var item in dic1333["data"])
+                    foreach (var item in reply["data"])
                     {
                         valData.Add(item);
                     };
                     // Each chunk overwrites "type", so the reply to the last chunk decides it.
-                    dicChunk["type"] = dic1333["type"];
+                    dicChunk["type"] = reply["type"];
                 }
 
                 dicChunk["val"] = valData;
@@ -308,15 +303,12 @@ Cookie: " + ConfigurationManager.AppSettings["amingtoolCookie"] + @"
         {
             querys = querys+"&shopName=<info-token>";
 
-            CookieContainer m_Cookie = new CookieContainer();
-            HttpWebRequest request = ((HttpWebRequest)HttpWebRequest.Create(string.Format("https://amingtool.zhishuchacha.com/index/Transform/index")));
-            string querystr = string.Format("{0}", querys);
             ScanWeb.HttpRequestClient instance = new ScanWeb.HttpRequestClient(true);
             string _header = amingtoolHeaders();
-            string results3 = instance.httpPost(string.Format(ServiceUrl("amingtoolTransformUrl", "https://amingtool.zhishuchacha.com/index/Transform/index")), _header, querystr, Encoding.UTF8, null);
-            var dic1333 = results3.deserilizeJson();
+            string replyText = instance.httpPost(ServiceUrl("amingtoolTransformUrl", "https://amingtool.zhishuchacha.com/index/Transform/index"), _header, querys, Encoding.UTF8, null);
+            var reply = replyText.deserilizeJson();
 
-            return dic1333;
+            return reply;
         }
 
         private static string amingtoolHeaders()
@@ -343,9 +335,8 @@ Accept-Language: zh-CN,zh;q=0.9
         public static Dictionary<string, object> zhishuchachaGetdataOld(string querys)
         {
             CookieContainer m_Cookie = new CookieContainer();
-            HttpWebRequest request = ((HttpWebRequest)HttpWebRequest.Create(string.Format(ServiceUrl("zhishuchachaUrl", "https://plugin.zhishuchacha.com/getdata.php?info=<info-token>"))));
-            string querystr = string.Format("{0}", querys);
-            HttpWebResponse response = wx聊天机器人.HttpWeb.UseCookieResponse(request, m_Cookie, zhishuchachaHeaders(), querystr);
+            HttpWebRequest request = ((HttpWebRequest)HttpWebRequest.Create(ServiceUrl("zhishuchachaUrl", "https://plugin.zhishuchacha.com/getdata.php?info=<info-token>")));
+            HttpWebResponse response = wx聊天机器人.HttpWeb.UseCookieResponse(request, m_Cookie, zhishuchachaHeaders(), querys);
             Dictionary<string, object> resultOut = response.deserilizeJson();
             
             return resultOut;
