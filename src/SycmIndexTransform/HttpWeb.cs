@@ -45,7 +45,7 @@ namespace wx聊天机器人
                         case "Connection":
                             break;
                         case "User-Agent":
-                            http.UserAgent = (ivalue);
+                            http.UserAgent = ivalue;
                             break;
                         case "Referer":
                             http.Referer = ivalue;
@@ -161,11 +161,9 @@ namespace wx聊天机器人
         {
             s = s.ToLower();
             List<string> list_s = new List<string>();
-            var str = new StringBuilder(s.Split(c).Count());
             foreach (var x in s.Split(c))
             {
                 if (x == "") { list_s.Add(x); continue; }
-                str.Append(x[0].ToString().ToUpper() + x.Substring(1));
                 list_s.Add(x[0].ToString().ToUpper() + x.Substring(1));
             }
             return string.Join(c.ToString(), list_s);
@@ -257,10 +255,10 @@ namespace wx聊天机器人
         /// </summary>
         /// <param name="http"></param>
         /// <param name="cookieContainer"></param>
-        /// <param name="CookieStr"></param>
+        /// <param name="requestHeadersStr">请求头字符串</param>
         /// <param name="payload"></param>
         /// <returns></returns>
-        public static HttpWebResponse UseCookieResponse(HttpWebRequest http, CookieContainer cookieContainer, string CookieStr, string payload)
+        public static HttpWebResponse UseCookieResponse(HttpWebRequest http, CookieContainer cookieContainer, string requestHeadersStr, string payload)
         {
             ServicePointManager.ServerCertificateValidationCallback += CheckValidationResult;
             if (proxyObject != null)
@@ -268,21 +266,20 @@ namespace wx聊天机器人
                 http.Proxy = proxyObject;
             }
             //去除请求头中的cookie
-            var requestHeaders = CookieStr.Split('\n');
+            var requestHeaders = requestHeadersStr.Split('\n');
             string cookie = "";
             foreach (var item in requestHeaders)
             {
                 if (item.ToLower().Contains("cookie")) cookie = item.Substring(item.IndexOf(':') + 1).Trim(' ', '\r', '\n', '\t');
             }
             //设置http请求头信息
-            SetHttpHeaders(CookieStr, http, cookieContainer);
+            SetHttpHeaders(requestHeadersStr, http, cookieContainer);
             var cookieItems = cookie.Split(';');
             //设置http cookie信息
             foreach (var item in cookieItems)
             {
                 //http://stackoverflow.com/questions/31911066/how-to-skip-a-foreach-iteration-if-its-the-last-one
                 if (string.IsNullOrEmpty(item)) continue;//防止最后一个元素是空引起的解析失败
-                var lastitem = Array.IndexOf(cookieItems, item);//每次判断是否是最后一个元素，因为如果是最后一个元素不加;和其他项差距，要不然会报：分析“;”值时出错
                 string ikey = item.Split(new[] { '=' }, 2)[0].Trim();
                 string ivalue = item.Substring(item.IndexOf('=') + 1).Trim().Replace(",", "%2C");
                 cookieContainer.Add(new System.Net.Cookie() { Name = ikey, Value = ivalue, Domain = http.Host });
